@@ -1,0 +1,8 @@
+namespace Casual
+{
+    public enum ClientType
+    {
+        Android = 1,
+        IOS = 2,
+    }
+}
