@@ -40,7 +40,7 @@ namespace Casual
 
             if (isAllScale)
             {
-                transform.localScale = new Vector3(1 * scaleHeight, 1 * scaleWidth, 1);
+                transform.localScale = new Vector3(1 * scaleWidth, 1 * scaleHeight, 1);
             }
             else
             {

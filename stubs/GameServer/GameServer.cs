@@ -115,10 +115,11 @@ public class GameServer
         return u;
     }
 
-    object Issue(User u)
+    /// New tokens; a refresh keeps the refresh token, so that two refreshes at once both succeed.
+    object Issue(User u, bool refresh = false)
     {
         u.AccessToken = Guid.NewGuid().ToString("N");
-        u.RefreshToken = Guid.NewGuid().ToString("N");
+        if (!refresh) u.RefreshToken = Guid.NewGuid().ToString("N");
         u.TokenExpires = DateTime.UtcNow.AddSeconds(TokenSeconds);
         return new { gid = u.Gid, accessToken = u.AccessToken, refreshToken = u.RefreshToken, expiresIn = TokenSeconds, openId = u.OpenId };
     }
@@ -138,7 +139,7 @@ public class GameServer
         if (path == "uc/v1/token")
         {
             var owner = Users.FirstOrDefault(x => x.Gid == (string)p["gid"] && x.RefreshToken == (string)p["refreshToken"]);
-            return owner == null ? Answer(80004, "refreshToken无效", null) : Answer(0, "", Issue(owner));
+            return owner == null ? Answer(80004, "refreshToken无效", null) : Answer(0, "", Issue(owner, true));
         }
 
         var u = Users.FirstOrDefault(x => x.AccessToken != null && x.AccessToken == req.Headers["accessToken"]);

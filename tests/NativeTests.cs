@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using Casual;
+using UnityEngine;
+using Xunit;
+
+public class NativeTests : GameTest
+{
+    /// Takes the native calls without answering them.
+    class SilentNative : Interact
+    {
+        public readonly List<string> Videos = new List<string>();
+        public void PlayVideoAd(string json) => Videos.Add(json);
+        public void LoadBannerAd(string tid, string xpos, string ypos, string width, string height) { }
+        public void CloseBannerAd() { }
+    }
+
+    /// A waiting envelope that is not the player's first one: its open button plays a real ad.
+    void OpenSecondEnvelope()
+    {
+        StartLoggedIn();
+        Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
+        Wait(() => Find("Canvas/UIRedGetReward(Clone)"));
+        Click("Canvas/UIRedGetReward(Clone)/closeBtn");
+        Me.PendingEnvelope = true;
+        RedRequest.ReqClearUpRed();
+        Wait(() => Find("Canvas/UIRedSurprise(Clone)/content/bg/openBtn"));
+    }
+
+    [Fact]
+    public void ReviewModeHidesTheRedFeaturesAndTheAdButtonSimulatesTheAd()
+    {
+        Start(review: true);
+        Wait(() => LoginDataManager.GetInstance().getUserId() != "");
+        Frames(10);
+        Assert.Null(Find("Canvas/UIRedCoin"));
+        Assert.Null(Find("Canvas/RedRobButton"));
+        Assert.Null(Find("Canvas/SuperAward"));
+        Assert.Null(Find("Canvas/UIRedSurprise(Clone)"));
+
+        PopBridge.OpenRedPop(true);
+        Frames(20);
+        Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
+        Wait(() => Find("Canvas/UIRedGetReward(Clone)"));
+        Assert.Empty(Player.Native.Said);
+        Assert.True(Me.Balance > 0);
+    }
+
+    [Fact]
+    public void APressReachesTheNativeAdAndItsRewardDrawsTheEnvelope()
+    {
+        OpenSecondEnvelope();
+        int before = Me.Balance;
+        Assert.True(Find("Canvas/UIRedSurprise(Clone)/content/bg/closeBtn"));
+        Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
+        Wait(() => Find("Canvas/UIRedGetReward(Clone)"));
+        Assert.Contains(Player.Native.Said, s => s.StartsWith("video ad") && s.Contains("\"spotId\":\"0\""));
+        Assert.True(Me.Balance > before);
+        Frames(5);
+        Assert.Null(Find("Canvas/UIRedSurprise(Clone)"));
+    }
+
+    [Fact]
+    public void APlayFailAnswerRunsTheFailPathAndShowsTheToast()
+    {
+        OpenSecondEnvelope();
+        var native = new SilentNative();
+        NativeBridge.GetObj().Interact = native;
+        Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
+        Assert.Single(native.Videos);
+        Find("NativeBridge").SendMessage("OnVideoAdCallback", "{\"errorCode\":\"0\",\"data\":\"playFail\"}");
+        Frames(5);
+        Assert.True(Shows("视频加载失败！"));
+        Assert.Null(Find("Canvas/UIRedGetReward(Clone)"));
+    }
+
+    [Theory]
+    [InlineData("fruitSwipe", true)]
+    [InlineData("other", false)]
+    public void TheDebugCallbackOpensTheDebugViewOnlyInFruitSwipe(string project, bool opens)
+    {
+        Start(project: project);
+        Find("DebugBridge").SendMessage("OnDebugCallback");
+        Frames(1);
+        Assert.Equal(opens, (bool)Find("DebugBridge/FruitSwipeDebug(Clone)"));
+    }
+}
