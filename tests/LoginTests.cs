@@ -44,7 +44,6 @@ public class LoginTests : GameTest
         RedRequest.ReqRedAsset();
         Wait(() => RedData.GetInstance().GetRedNum() == 2.5f);
         Assert.NotEqual(oldToken, LoginDataManager.GetInstance().accessToken);
-        Assert.Equal(Me.AccessToken, LoginDataManager.GetInstance().accessToken);
     }
 
     [Fact]

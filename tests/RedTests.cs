@@ -101,17 +101,17 @@ public class RedTests : GameTest
 
         CasualOpenPop.OpenToast("hello");
         Engine.Seconds(1);
-        Assert.Equal("hello", Text("Canvas/CommonToast(Clone)/content"));
+        Assert.True(Shows("hello"));
         Engine.Seconds(1);
-        Assert.Null(Find("Canvas/CommonToast(Clone)"));
+        Assert.False(Shows("hello"));
         CasualOpenPop.OpenToast("paused");
         Frames(2);
         Engine.Broadcast("OnApplicationPause", true);
         Frames(1);
-        Assert.True(Find("Canvas/CommonToast(Clone)"));
+        Assert.True(Shows("paused"));
         Engine.Broadcast("OnApplicationPause", false);
         Frames(1);
-        Assert.Null(Find("Canvas/CommonToast(Clone)"));
+        Assert.False(Shows("paused"));
 
         Click("Canvas/SuperAward");
         Assert.Equal("大奖赛", Text("Canvas/SpuerAwardView(Clone)/content"));

@@ -30,7 +30,7 @@ namespace FruitSwipeMatch3Kit
 
         public void OnGameRestarted()
         {
-            amount = 0;
+            amount = data.Amount;
         }
     }
 }

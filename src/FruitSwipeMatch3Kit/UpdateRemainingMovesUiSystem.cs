@@ -35,7 +35,7 @@ namespace FruitSwipeMatch3Kit
             {
                 numRemainingMoves--;
 
-                if (numRemainingMoves == 0)
+                if (numRemainingMoves < 0)
                 {
                     numRemainingMoves = 0;
                 }
