@@ -17,7 +17,6 @@ namespace UnityEngine
         static readonly List<GameObject> pendingDestroy = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly HashSet<Component> awoken = new HashSet<Component>(), started = new HashSet<Component>();
-        public static event Action BeforeFrame;
 
         public static IEnumerable<GameObject> All(bool activeOnly)
         {
@@ -35,7 +34,6 @@ namespace UnityEngine
         {
             Time.time += Step;
             Time.deltaTime = Step;
-            BeforeFrame?.Invoke();
             Input.BeginFrame();
             var live = All(true).SelectMany(g => g.comps).Where(c => c is MonoBehaviour).ToList();
             foreach (var c in live)
@@ -126,8 +124,6 @@ namespace UnityEngine
             co.Tick();
             return co;
         }
-
-        internal static void StopAll(MonoBehaviour owner) { coroutines.RemoveAll(c => c.owner == owner); }
 
         internal static void Remove(Coroutine co) { coroutines.Remove(co); }
 

@@ -19,7 +19,6 @@ namespace Unity.Collections
         public NativeArray(int length, Allocator allocator) { items = new T[length]; }
         public NativeArray(T[] array, Allocator allocator) { items = array; }
         public int Length => items.Length;
-        public bool IsCreated => items != null;
         public T this[int index] { get => items[index]; set => items[index] = value; }
         public void Dispose() { }
         public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)items).GetEnumerator();
@@ -47,8 +46,6 @@ namespace Unity.Jobs
             job.Execute();
             return dependsOn;
         }
-
-        public static void Run<T>(this T job) where T : struct, IJob => job.Execute();
     }
 }
 
@@ -80,7 +77,6 @@ namespace Unity.Entities
     {
         public Type Type;
         public static ComponentType ReadOnly<T>() => new ComponentType { Type = typeof(T) };
-        public static ComponentType ReadWrite<T>() => new ComponentType { Type = typeof(T) };
         public static implicit operator ComponentType(Type t) => new ComponentType { Type = t };
     }
 
@@ -128,11 +124,6 @@ namespace Unity.Entities
             entities[e][typeof(T)] = data;
         }
 
-        public void RemoveComponent<T>(Entity e)
-        {
-            if (Exists(e)) entities[e].Remove(typeof(T));
-        }
-
         public void DestroyEntity(Entity e) => entities.Remove(e);
 
         public void DestroyEntity(EntityQuery q)
@@ -154,7 +145,6 @@ namespace Unity.Entities
 
         internal IEnumerable<Entity> Entities() => manager.With(types);
         public bool IsEmptyIgnoreFilter => !Entities().Any();
-        public int CalculateEntityCount() => Entities().Count();
         public NativeArray<Entity> ToEntityArray(Allocator allocator) => new NativeArray<Entity>(Entities().ToArray(), allocator);
 
         public NativeArray<T> ToComponentDataArray<T>(Allocator allocator) where T : struct, IComponentData =>
@@ -165,7 +155,6 @@ namespace Unity.Entities
     {
         internal EntityManager manager;
         public bool HasComponent(Entity e) => manager.HasComponent<T>(e);
-        public bool Exists(Entity e) => manager.HasComponent<T>(e);
         public T this[Entity e] { get => manager.GetComponentData<T>(e); set => manager.SetComponentData(e, value); }
     }
 
@@ -174,9 +163,6 @@ namespace Unity.Entities
     {
         readonly List<Action<EntityManager>> commands = new List<Action<EntityManager>>();
         public void DestroyEntity(Entity e) => commands.Add(m => m.DestroyEntity(e));
-        public void AddComponent<T>(Entity e, T data) where T : struct, IComponentData => commands.Add(m => m.AddComponentData(e, data));
-        public void SetComponent<T>(Entity e, T data) where T : struct, IComponentData => commands.Add(m => m.SetComponentData(e, data));
-        public void RemoveComponent<T>(Entity e) => commands.Add(m => m.RemoveComponent<T>(e));
 
         public void Playback(EntityManager manager)
         {

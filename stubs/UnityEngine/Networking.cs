@@ -32,7 +32,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         /// Set when no answer came (no connection, timeout); an HTTP error code alone leaves it empty.
         public string error { get; private set; }
-        public bool isNetworkError => error != null;
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 

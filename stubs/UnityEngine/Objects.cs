@@ -54,7 +54,7 @@ namespace UnityEngine
 
         static GameObject Clone(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name, false) { layer = src.layer, tag = src.tag };
+            var go = new GameObject(src.name, false) { layer = src.layer };
             go.active = src.active;
             go.transform.CopyFrom(src.transform);
             map[src] = go;
@@ -105,7 +105,6 @@ namespace UnityEngine
         internal readonly List<Component> comps = new List<Component>();
         internal bool active = true, inScene;
         public int layer;
-        public string tag = "Untagged";
         public Transform transform { get; }
 
         public GameObject() : this("New Game Object") { }
@@ -147,9 +146,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
 
-        public T GetComponentInChildren<T>() =>
-            GetComponent<T>() ?? transform.children.Select(t => t.gameObject.GetComponentInChildren<T>()).FirstOrDefault(x => x != null);
-
         /// Active objects only; a path with '/' matches the end of an object's path.
         public static GameObject Find(string path) =>
             Engine.All(true).FirstOrDefault(g => g.Path == path || g.Path.EndsWith("/" + path));
@@ -162,8 +158,6 @@ namespace UnityEngine
             foreach (var c in comps.ToList()) found |= Engine.Call(c, methodName, value);
             if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver");
         }
-
-        public bool CompareTag(string t) => tag == t;
     }
 
     public class Component : Object
@@ -171,13 +165,10 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
-        public bool CompareTag(string t) => gameObject.CompareTag(t);
         internal new object MemberwiseClone() => base.MemberwiseClone();
     }
 
@@ -190,8 +181,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.Start(this, routine);
-        public void StopAllCoroutines() => Engine.StopAll(this);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -199,7 +188,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject, new() => new T();
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Transform _parent;
         internal readonly List<Transform> children = new List<Transform>();
@@ -207,11 +196,9 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
         public Quaternion localRotation = Quaternion.identity;
 
-        public Transform parent { get => _parent; set => SetParent(value, true); }
+        public Transform parent => _parent;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public Transform root => _parent == null ? this : _parent.root;
 
         public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
@@ -220,8 +207,6 @@ namespace UnityEngine
             get => _parent == null ? localPosition : _parent.position + Vector3.Scale(_parent.lossyScale, localPosition);
             set => localPosition = _parent == null ? value : Vector3.Unscale(value - _parent.position, _parent.lossyScale);
         }
-
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public void SetParent(Transform p) => SetParent(p, true);
 
@@ -244,8 +229,6 @@ namespace UnityEngine
             _parent.children.Remove(this);
             _parent.children.Insert(Math.Min(index, _parent.children.Count), this);
         }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         /// Finds a child by name or by a path of names, inactive children too.
         public Transform Find(string path)
@@ -271,7 +254,6 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = value; }
 
         internal override void CopyFrom(Transform o)
         {
@@ -298,10 +280,5 @@ namespace UnityEngine.Serialization
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene { public string name; }
-
-    public static class SceneManager
-    {
-        public static Scene GetActiveScene() => new Scene { name = "Game" };
-    }
+    public static class SceneManager { }
 }

@@ -98,8 +98,6 @@ namespace UnityEngine.UI
     {
         public Vector2 referenceResolution = new Vector2(800, 600);
     }
-
-    public class Canvas : Behaviour { }
 }
 
 namespace TMPro

@@ -13,12 +13,8 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static Vector2 zero => new Vector2(0, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public override string ToString() => $"({x:0.##}, {y:0.##})";
     }
 
@@ -26,7 +22,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z = 0) { this.x = x; this.y = y; this.z = z; }
-        public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 forward => new Vector3(0, 0, 1);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -51,7 +46,6 @@ namespace UnityEngine
         public Vector3 eulerAngles;
         public static Quaternion identity => new Quaternion();
         public static Quaternion Euler(Vector3 euler) => new Quaternion { eulerAngles = euler };
-        public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
     }
 
     public struct Color
@@ -66,17 +60,13 @@ namespace UnityEngine
     {
         public const float Infinity = float.PositiveInfinity;
         public static float Sin(float f) => (float)Math.Sin(f);
-        public static float Abs(float f) => Math.Abs(f);
-        public static int Min(int a, int b) => Math.Min(a, b);
-        public static float Clamp01(float f) => Math.Clamp(f, 0, 1);
     }
 
     public static class Random
     {
-        static System.Random rng = new System.Random();
+        static readonly System.Random rng = new System.Random();
         public static int Range(int min, int maxExclusive) => rng.Next(min, maxExclusive);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
-        public static void InitState(int seed) => rng = new System.Random(seed);
     }
 
     public static class Time
@@ -90,7 +80,7 @@ namespace UnityEngine
         public static int width = 720, height = 1280;
     }
 
-    public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
+    public enum RuntimePlatform { LinuxPlayer, IPhonePlayer }
 
     public static class Application
     {
@@ -104,7 +94,6 @@ namespace UnityEngine
         public static Action<string> Output;
         public static void Log(object message) => Output?.Invoke(message?.ToString());
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarning(object message) => Log(message);
         public static void LogError(object message) { Log(message); Console.Error.WriteLine(message); }
     }
 
@@ -129,10 +118,8 @@ namespace UnityEngine
 
         public static int GetInt(string key, int def = 0) => Data.TryGetValue(key, out var v) ? Convert.ToInt32(v) : def;
         public static string GetString(string key, string def = "") => Data.TryGetValue(key, out var v) ? v.ToString() : def;
-        public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void SetInt(string key, int value) { Data[key] = value; Save(); }
         public static void SetString(string key, string value) { Data[key] = value; Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
         public static void Save() => File.WriteAllText(Path, JsonConvert.SerializeObject(Data));
     }
 
