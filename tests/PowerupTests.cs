@@ -111,14 +111,20 @@ public class PowerupTests : BoardTest
     }
 
     [Fact]
-    public void APressWithNoneStoredDoesNothing()
+    public void AnUnavailablePowerupOrOneWithNoneStoredDoesNothing()
     {
-        StartLevel(boosters: 0);
-        Click(Widget + "Bomb");
-        Assert.Null(Find("PowerupCanvas"));
-        Assert.Equal("0", Amount("Bomb"));
+        Start(prefs: p => PlayerPrefs.SetInt("num_boosters_2", 1));
+        Resources.Load<LevelData>("Levels/1").IsSwapAvailable = false;
+        Frames(2);
         var tile = Cell(2, 2);
-        Tap(2, 2);
+        foreach (var button in new[] { "Bomb", "Swap" })
+        {
+            Click(Widget + button);
+            Assert.Null(Find("PowerupCanvas"));
+            Tap(2, 2);
+        }
+        Assert.Equal("0", Amount("Bomb"));
+        Assert.Equal("1", Amount("Swap"));
         Assert.True(Entities.Exists(tile));
     }
 }

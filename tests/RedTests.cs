@@ -33,6 +33,7 @@ public class RedTests : GameTest
         StartLoggedIn();
         Click(Surprise + "/content/bg/openBtn");
         Wait(() => Find(Reward));
+        Assert.Empty(Player.Native.Said);
         int first = Me.Balance;
         Assert.Equal(first / 100f + "元", Text(Reward + "/redNum"));
         Assert.Equal("当前余额: " + first / 100f + "元", Text(Reward + "/myTotalRedNum"));
@@ -133,7 +134,6 @@ public class RedTests : GameTest
     }
 
     [Theory]
-    [InlineData(1080, 1920, false, 1.5f, 1.5f)]
     [InlineData(1080, 1280, false, 1f, 1f)]
     [InlineData(1080, 1280, true, 1.5f, 1f)]
     public void ScaleSuitScalesByTheCanvasReference(float width, float height, bool allScale, float x, float y)

@@ -46,6 +46,19 @@ public class RobTests : GameTest
     }
 
     [Fact]
+    public void OpeningMoreThanADayAfterTheLastOpenAsksForANewList()
+    {
+        OpenRobPanel();
+        Click(Main + "/closeBtn");
+        var before = Me.Targets;
+        PlayerPrefs.SetString("CasualRobUpdateTime", System.DateTime.Now.AddDays(-2).ToString());
+        Click("Canvas/RedRobButton");
+        Wait(() => Me.Targets != before && Find(Main));
+        Frames(2);
+        Assert.Equal(Me.Targets[4].Name, Text(Main + "/robScrollView/robView/robInfo4/name"));
+    }
+
+    [Fact]
     public void ABannerIsLoadedOnlyOnATallScreen()
     {
         OpenRobPanel();

@@ -28,7 +28,7 @@ namespace Casual
 
         public bool isStart = false;
         public bool isRecord = false;
-        public RobData rob;
+        public RobData rob = RobData.GetInstance();
 
         private void Start()
         {

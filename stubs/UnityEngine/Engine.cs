@@ -66,13 +66,14 @@ namespace UnityEngine
             return true;
         }
 
-        /// Empties the scene (calling OnDestroy) and the entity world.
+        /// Empties the scene (calling OnDestroy), the entity world and the loaded views.
         public static void Reset()
         {
             foreach (var go in roots.ToList()) Object.Destroy(go);
             FlushDestroy();
             roots.Clear(); coroutines.Clear(); awoken.Clear(); started.Clear(); Errors.Clear();
             DG.Tweening.DOTween.KillAll();
+            Resources.Clear();
             Unity.Entities.World.DefaultGameObjectInjectionWorld = null;
             Time.time = 0;
         }

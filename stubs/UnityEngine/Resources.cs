@@ -18,6 +18,8 @@ namespace UnityEngine
         public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
+        internal static void Clear() => cache.Clear();
+
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
         public static Object Load(string path, Type type)
