@@ -100,13 +100,13 @@ namespace UnityEngine
                 if (go.destroyed) continue;
                 var all = new List<GameObject>();
                 Collect(go, all);
-                foreach (var g in all) g.destroyed = true;
                 foreach (var c in all.SelectMany(g => g.comps).ToList())
                 {
                     if (awoken.Remove(c)) Call(c, "OnDestroy");
                     started.Remove(c);
                     c.destroyed = true;
                 }
+                foreach (var g in all) g.destroyed = true;
                 go.transform.SetParent(null, false);
                 roots.Remove(go);
             }

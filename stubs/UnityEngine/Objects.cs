@@ -23,10 +23,10 @@ namespace UnityEngine
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public override string ToString() => name;
 
+        /// Destroys a GameObject at the end of the frame.
         public static void Destroy(Object o)
         {
             if (o is GameObject go) Engine.Destroy(go);
-            else if (o is Component c) { c.gameObject.comps.Remove(c); c.destroyed = true; }
         }
 
         public static void DontDestroyOnLoad(Object o) { }
