@@ -22,6 +22,7 @@ namespace FruitSwipeMatch3Kit
         public int Height;
 
         private EntityQuery query;
+        private GameObject board;
 
         protected override void OnCreate()
         {
@@ -52,6 +53,7 @@ namespace FruitSwipeMatch3Kit
             this.TileGos.Clear();
             this.Slots.Clear();
             this.TilePositions.Clear();
+            this.board = GameObject.Find("Board");
 
             for (int y = 0; y < this.Height; y++)
             {
@@ -126,10 +128,9 @@ namespace FruitSwipeMatch3Kit
         private GameObject CreateCellObject(string name, int x, int y, string layer)
         {
             GameObject go = new GameObject(name);
-            GameObject board = GameObject.Find("Board");
-            if (board != null)
+            if (this.board != null)
             {
-                go.transform.SetParent(board.transform, false);
+                go.transform.SetParent(this.board.transform, false);
             }
             go.transform.position = this.TilePositions[x + y * this.Width];
             go.layer = LayerMask.NameToLayer(layer);

@@ -133,7 +133,16 @@ namespace UnityEngine
             try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
         });
 
-        public static MethodInfo FindMethod(Type t, string name)
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+
+        /// The most derived method of that name with at most one parameter, looked up once a type.
+        public static MethodInfo FindMethod(Type type, string name)
+        {
+            if (!methods.TryGetValue((type, name), out var found)) methods[(type, name)] = found = Lookup(type, name);
+            return found;
+        }
+
+        static MethodInfo Lookup(Type t, string name)
         {
             for (; t != null && t != typeof(Object); t = t.BaseType)
             {
@@ -149,10 +158,7 @@ namespace UnityEngine
         {
             var m = FindMethod(target.GetType(), method);
             if (m == null) return false;
-            var ps = m.GetParameters();
-            var a = ps.Length == 0 ? null : new[] { args.Length > 0 ? args[0] : null };
-            if (a != null && a[0] != null && ps[0].ParameterType != a[0].GetType() && a[0] is IConvertible)
-                a[0] = Convert.ChangeType(a[0], ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+            var a = m.GetParameters().Length == 0 ? null : new[] { args.Length > 0 ? args[0] : null };
             Guard(() => m.Invoke(target, a));
             return true;
         }
