@@ -43,6 +43,18 @@ public abstract class GameTest : IDisposable
         Frames(10);
     }
 
+    /// Draws the first envelope, then logs the same device in again once the next one is due: that
+    /// one is not new, so it opens with its close button and its open button plays the native ad.
+    protected void StartSecondLogin()
+    {
+        StartLoggedIn();
+        Server.EnvelopeSeconds = 0;
+        Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
+        Wait(() => Find("Canvas/UIRedGetReward(Clone)"));
+        Start(server: Server.BaseUrl);
+        Wait(() => Find("Canvas/UIRedSurprise(Clone)/content/bg/closeBtn"));
+    }
+
     /// Runs frames until the condition holds, then one more so that new objects have started.
     protected static void Wait(Func<bool> condition)
     {

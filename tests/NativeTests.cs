@@ -14,18 +14,6 @@ public class NativeTests : GameTest
         public void CloseBannerAd() { }
     }
 
-    /// A waiting envelope that is not the player's first one: its open button plays a real ad.
-    void OpenSecondEnvelope()
-    {
-        StartLoggedIn();
-        Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
-        Wait(() => Find("Canvas/UIRedGetReward(Clone)"));
-        Click("Canvas/UIRedGetReward(Clone)/closeBtn");
-        Me.PendingEnvelope = true;
-        RedRequest.ReqClearUpRed();
-        Wait(() => Find("Canvas/UIRedSurprise(Clone)/content/bg/openBtn"));
-    }
-
     [Fact]
     public void ReviewModeHidesTheRedFeaturesAndTheAdButtonSimulatesTheAd()
     {
@@ -48,9 +36,8 @@ public class NativeTests : GameTest
     [Fact]
     public void APressReachesTheNativeAdAndItsRewardDrawsTheEnvelope()
     {
-        OpenSecondEnvelope();
+        StartSecondLogin();
         int before = Me.Balance;
-        Assert.True(Find("Canvas/UIRedSurprise(Clone)/content/bg/closeBtn"));
         Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
         Wait(() => Find("Canvas/UIRedGetReward(Clone)"));
         Assert.Contains(Player.Native.Said, s => s.StartsWith("video ad") && s.Contains("\"spotId\":\"0\""));
@@ -62,7 +49,7 @@ public class NativeTests : GameTest
     [Fact]
     public void APlayFailAnswerRunsTheFailPathAndShowsTheToast()
     {
-        OpenSecondEnvelope();
+        StartSecondLogin();
         var native = new SilentNative();
         NativeBridge.GetObj().Interact = native;
         Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");

@@ -48,18 +48,13 @@ public class RedTests : GameTest
     }
 
     [Fact]
-    public void TheCoinWobblesWhileAnEnvelopeWaitsAndOpensTheSurpriseOrTheAmount()
+    public void ClosingKeepsTheEnvelopeTheCoinWobblesAndReopensIt()
     {
-        StartLoggedIn();
-        Click(Surprise + "/content/bg/openBtn");
-        Wait(() => Find(Reward));
-        Click(Reward + "/closeBtn");
-        Me.PendingEnvelope = true;
-        RedRequest.ReqClearUpRed();
-        Wait(() => Find(Surprise));
-        Frames(5);
-        Find(Surprise).GetComponent<RedSurprise>().Close();
-        Frames(10);
+        StartSecondLogin();
+        int before = Me.Balance;
+        Click(Surprise + "/content/bg/closeBtn");
+        Engine.Seconds(0.7f);
+        Assert.Null(Find(Surprise));
         Assert.True(Find("Canvas/UIRedCoin/getNow"));
         Assert.NotEqual(0, Find("Canvas/UIRedCoin/icon").transform.localRotation.eulerAngles.z);
 
@@ -67,6 +62,9 @@ public class RedTests : GameTest
         Assert.True(Find(Surprise + "/content/bg"));
         Assert.Null(Find("Canvas/UIRedCoin/getNow"));
         Assert.Equal(0, Find("Canvas/UIRedCoin/icon").transform.localRotation.eulerAngles.z);
+        Click(Surprise + "/content/bg/openBtn");
+        Wait(() => Find(Reward));
+        Assert.True(Me.Balance > before);
     }
 
     [Fact]

@@ -8,11 +8,11 @@ public class RobTests : GameTest
     const string Main = "Canvas/RedRobMain(Clone)";
 
     /// Logs in, takes the first envelope so the balance is positive, and opens the rob panel.
-    void OpenRobPanel(int width = 720, int height = 1280)
+    void OpenRobPanel(int width = 720, int height = 1280, double robbedChance = 0)
     {
         Start(width: width, height: height);
         Wait(() => Find("Canvas/UIRedSurprise(Clone)"));
-        Server.RobbedChance = 0;
+        Server.RobbedChance = robbedChance;
         Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
         Wait(() => Find("Canvas/UIRedGetReward(Clone)"));
         Click("Canvas/UIRedGetReward(Clone)/closeBtn");
@@ -111,10 +111,7 @@ public class RobTests : GameTest
     [Fact]
     public void BeingRobbedShowsTheNoticeAndTheRobbedHistoryOffersRevenge()
     {
-        OpenRobPanel();
-        Click(Main + "/closeBtn");
-        Server.RobbedChance = 1;
-        Click("Canvas/RedRobButton");
+        OpenRobPanel(robbedChance: 1);
         Wait(() => Find("Canvas/CommonNotice(Clone)"));
         var robbed = Me.Robbed.Single();
         Assert.Equal("您在红包抢夺中被" + robbed.Other.Name + "抢走了" + robbed.Amount / 100f + "元", Text("Canvas/CommonNotice(Clone)/content"));

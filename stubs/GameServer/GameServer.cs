@@ -1,7 +1,8 @@
 // Stand-in for the game's server: a small HTTP server on 127.0.0.1 that answers the endpoints the
 // game calls from state it keeps in memory: users found or made by device, access tokens that expire,
 // balances in cents, the pending red envelope, rob chances and records, other players to rob (a few
-// made-up players among them, who now and then rob this one), client logs and reminders.
+// made-up players among them, who now and then rob this one), client logs and reminders. After a
+// player's envelope is drawn, the next one waits a settable time (--envelope-seconds) and is not new.
 // Every answer is {"errCode", "errDesc", "data"}; an unknown or expired access token gets 80003.
 using System;
 using System.Collections.Generic;
@@ -21,7 +22,7 @@ public class GameServer
         public string Name, DeviceId, Gid, OpenId, AccessToken, RefreshToken;
         public DateTime TokenExpires;
         public int Balance, Chance = 3;
-        public long RefreshTime;
+        public long RefreshTime, NextEnvelope;
         public bool PendingEnvelope = true, AgainDraw, IsNewReward = true, IsFirstLogin = true;
         public List<User> Targets;
         public readonly Dictionary<int, int> RobStatus = new Dictionary<int, int>();
@@ -38,21 +39,22 @@ public class GameServer
 
     public readonly List<User> Users = new List<User>();
     public readonly List<JObject> Logs = new List<JObject>();
-    public int TokenSeconds;
+    public int TokenSeconds, EnvelopeSeconds;
     public double RobSuccessChance = 0.6, RobbedChance = 0.3;
     public Random Rng = new Random();
     public string BaseUrl { get; private set; }
     HttpListener listener;
 
-    public GameServer(int tokenSeconds = 7200)
+    public GameServer(int tokenSeconds = 7200, int envelopeSeconds = 600)
     {
         TokenSeconds = tokenSeconds;
+        EnvelopeSeconds = envelopeSeconds;
         for (int i = 0; i < 6; i++) NewUser(null).Balance = Rng.Next(500, 5000);
     }
 
     public static void Main(string[] args)
     {
-        var server = new GameServer(Arg(args, "--token-seconds", 7200));
+        var server = new GameServer(Arg(args, "--token-seconds", 7200), Arg(args, "--envelope-seconds", 600));
         server.Start(Arg(args, "--port", 0));
         Console.WriteLine("game server on " + server.BaseUrl);
         System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
@@ -144,6 +146,7 @@ public class GameServer
 
         var u = Users.FirstOrDefault(x => x.AccessToken != null && x.AccessToken == req.Headers["accessToken"]);
         if (u == null || DateTime.UtcNow >= u.TokenExpires) return Answer(80003, "token过期", null);
+        if (!u.PendingEnvelope && u.NextEnvelope > 0 && Now >= u.NextEnvelope) u.PendingEnvelope = true;
 
         switch (path)
         {
@@ -203,12 +206,15 @@ public class GameServer
     static IEnumerable<Record> Newest(List<Record> records, JObject p) =>
         Enumerable.Reverse(records).Skip((int?)p["offset"] ?? 0).Take((int?)p["limit"] ?? 50);
 
-    /// The pending envelope pays once and allows one more draw; close only dismisses it.
+    /// The pending envelope pays once, allows one more draw and sets the time of the next one; close
+    /// only dismisses it, and it stays pending.
     JObject Draw(User u, bool close)
     {
-        if (!close && !u.PendingEnvelope && !u.AgainDraw) return Answer(1, "没有可领取的红包", null);
-        bool again = u.PendingEnvelope && !close;
-        int amount = close ? 0 : Rng.Next(10, 201);
+        if (close) return Answer(0, "", null);
+        if (!u.PendingEnvelope && !u.AgainDraw) return Answer(1, "没有可领取的红包", null);
+        bool again = u.PendingEnvelope;
+        if (again) u.NextEnvelope = Now + EnvelopeSeconds;
+        int amount = Rng.Next(10, 201);
         u.Balance += amount;
         u.PendingEnvelope = false;
         u.IsNewReward = false;

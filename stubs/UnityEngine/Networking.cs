@@ -44,13 +44,23 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation();
-            var msg = new HttpRequestMessage(new HttpMethod(method), url);
-            if (uploadHandler != null)
-                msg.Content = new ByteArrayContent(uploadHandler.data);
-            foreach (var h in headers)
-                if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value)) msg.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
             var cts = new CancellationTokenSource(timeout > 0 ? TimeSpan.FromSeconds(timeout) : Timeout.InfiniteTimeSpan);
-            client.SendAsync(msg, cts.Token).ContinueWith(async t =>
+            System.Threading.Tasks.Task<HttpResponseMessage> sent;
+            try
+            {
+                var msg = new HttpRequestMessage(new HttpMethod(method), url);
+                if (uploadHandler != null)
+                    msg.Content = new ByteArrayContent(uploadHandler.data);
+                foreach (var h in headers)
+                    if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value)) msg.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                sent = client.SendAsync(msg, cts.Token);
+            }
+            catch (Exception e)
+            {
+                // an address it cannot use ends the request with an error, as the engine does
+                sent = System.Threading.Tasks.Task.FromException<HttpResponseMessage>(e);
+            }
+            sent.ContinueWith(async t =>
             {
                 try
                 {
