@@ -58,19 +58,27 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void ClientLogsReachTheServerWithTheCommonFields()
+    public void ClientLogsFromTheButtonsAndTheNativeSideReachTheServerWithTheCommonFields()
     {
         StartLoggedIn();
+        Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
+        Wait(() => Find("Canvas/RedRobButton"));
+        Click("Canvas/RedRobButton");
+        Find("NativeBridge").SendMessage("OnClientLog", "{\"event\":\"share\"}");
+        Find("NativeBridge").SendMessage("OnClientLog", "{}");
+        Wait(() => Server.Logs.Count == 3);
+        var open = Server.Logs.Single(l => (string)l["properties"]["signId"] == "openBtn");
+        Assert.Equal("redSurprise", (string)open["properties"]["businessTypeId"]);
+        Assert.Equal("1.01.00", (string)open["version"]);
+        Assert.Equal(1001, (int)open["appId"]);
+        Assert.Equal(Me.UserId, (int)open["userId"]);
+        Assert.Single(Server.Logs, l => (string)l["properties"]["signId"] == "RedRobButton");
+        Assert.Single(Server.Logs, l => (string)l["properties"]["event"] == "share");
+
         ClientLog.Send("b1", "w1", "s1", ActionType.Exposure);
         ClientLog.SendDIY(new Hashtable { ["event"] = "open" }, "other");
-        ClientLog.SendDIY(new Hashtable());
-        Wait(() => Server.Logs.Count == 2);
-        var click = Server.Logs.Single(l => (string)l["type"] == "clickinfo");
-        Assert.Equal("1.01.00", (string)click["version"]);
-        Assert.Equal(1001, (int)click["appId"]);
-        Assert.Equal(Me.UserId, (int)click["userId"]);
-        Assert.Equal("b1", (string)click["properties"]["businessTypeId"]);
-        Assert.NotNull(click["properties"]["startTime"]);
+        Wait(() => Server.Logs.Count == 5);
+        Assert.NotNull(Server.Logs.Single(l => (string)l["properties"]["signId"] == "s1")["properties"]["startTime"]);
         var other = Server.Logs.Single(l => (string)l["type"] == "other");
         Assert.Equal("1.00.00", (string)other["version"]);
         Assert.Equal("127.0.0.1", (string)other["ip"]);

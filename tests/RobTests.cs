@@ -92,6 +92,22 @@ public class RobTests : GameTest
     }
 
     [Fact]
+    public void ARefusedRobLeavesItsRowAsItWas()
+    {
+        OpenRobPanel();
+        Me.Chance = 0;
+        Click(Main + "/robScrollView/robView/robInfo3/robBtn");
+        Wait(() => Shows("今日抢夺次数已用完"));
+        Click(Main + "/addBtn");
+        Wait(() => Me.Chance == 3);
+        Click(Main + "/robScrollView/robView/robInfo4/robBtn");
+        Wait(() => Find("Canvas/RobPop(Clone)"));
+        Click("Canvas/RobPop(Clone)/stopBtn");
+        Assert.Null(Find(Main + "/robScrollView/robView/robInfo4/robBtn"));
+        Assert.True(Find(Main + "/robScrollView/robView/robInfo3/robBtn"));
+    }
+
+    [Fact]
     public void MyHistoryListsMyRobs()
     {
         OpenRobPanel();

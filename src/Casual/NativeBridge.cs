@@ -1,3 +1,5 @@
+using System.Collections;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace Casual
@@ -47,6 +49,12 @@ namespace Casual
             {
                 videoAdBtn.OnVideoAdCallback(returnJsonString);
             }
+        }
+
+        //原生端传来的打点数据（JSON 对象），其字段作为打点内容发送
+        public void OnClientLog(string json)
+        {
+            ClientLog.SendDIY(JsonConvert.DeserializeObject<Hashtable>(json));
         }
 
         //原生端传来设备信息

@@ -95,8 +95,8 @@ namespace Casual
                 }
             });
         }
-        // 抢
-        public static void ReqRob(int suffererId)
+        // 抢；onRob 在服务器接受抢夺后才订阅结果，被拒或失败时不留订阅
+        public static void ReqRob(int suffererId, System.Action onRob = null)
         {
             // 请求参数列表
             Dictionary<string, string> paramsDic = new Dictionary<string, string>();
@@ -143,13 +143,14 @@ namespace Casual
 
                     // The popup later writes robStatus, and the row subscribed through RobData
                     // uses that value.
+                    RobData.Subscribe(onRob);
                     CasualOpenPop.OpenRedRobPop(suffererId, isSuccess, (int)resultData["amount"]);
                 }
                 else if ((string)resultJson["errCode"] == "80003")
                 {
                     FreshToken.refreshToken(() =>
                     {
-                        ReqRob(suffererId);
+                        ReqRob(suffererId, onRob);
                     });
                 }
                 else

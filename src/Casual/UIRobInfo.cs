@@ -41,10 +41,9 @@ namespace Casual
 
         public void OnClickRob()
         {
-            // Subscribes before sending so the callback is in place when the result arrives;
-            // setStatus unsubscribes itself, so each click registers it once.
-            RobData.Subscribe(setStatus);
-            RobRequest.ReqRob(sufferer);
+            // Subscribes once the server accepts the rob, so the callback is in place when the
+            // result arrives; setStatus unsubscribes itself, so each click registers it once.
+            RobRequest.ReqRob(sufferer, setStatus);
         }
         public void setName(string name)
         {

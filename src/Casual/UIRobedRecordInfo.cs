@@ -63,8 +63,7 @@ namespace Casual
 
         public void OnClickRob()
         {
-            RobData.Subscribe(setStatus);
-            RobRequest.ReqRob(sufferer);
+            RobRequest.ReqRob(sufferer, setStatus);
         }
 
         /// <summary>

@@ -82,7 +82,9 @@ public static class Player
 
         var robButton = Obj("RedRobButton", canvas, 290, 420);
         robButton.AddComponent<UIRedRobButton>();
+        Add<ClientLog>(robButton, ("businessTypeId", "redRob"), ("windowId", "Canvas"), ("signId", "RedRobButton"));
         Bind(robButton, robButton, "OpenRedRobMain");
+        Bind(robButton, robButton, "Send");
 
         var coin = Obj("UIRedCoin", canvas, -260, -560);
         var coinIcon = Obj("icon", coin);
