@@ -24,10 +24,32 @@ public abstract class BoardTest : GameTest
         Entities.CreateEntity(typeof(ApplyGravityData));
         Frames(3);
     }
+
+    /// Presses on the first cell, moves one cell a frame and lifts on the last, as the player's swipe does.
+    protected void Swipe(params (int x, int y)[] cells)
+    {
+        Input.Swipe(cells.Select(c => Camera.main.WorldToScreenPoint(Level.TilePositions[c.x + c.y * Level.Width])).ToArray());
+        Frames(cells.Length);
+    }
+
+    protected void Tap(int x, int y) => Swipe((x, y));
+
+    protected void Paint(ColorTileType color, params (int x, int y)[] cells)
+    {
+        foreach (var (x, y) in cells) Entities.SetComponentData(Cell(x, y), new TileData { Type = color });
+    }
+
+    protected string Moves => Find("MovesCanvas/MovesLeftBanner/AmountLabel").GetComponent<TextMeshProUGUI>().text;
 }
 
 public class Match3Tests : BoardTest
 {
+    class FellCounter : MonoBehaviour, IFallingTile
+    {
+        public int Fell;
+        public void OnTileFell() => Fell++;
+    }
+
     [Fact]
     public void TheLevelIsBuiltFromItsFileWithMovesAndPowerups()
     {
@@ -36,13 +58,13 @@ public class Match3Tests : BoardTest
         Assert.True(Entities.HasComponent<TileData>(Cell(0, 0)));
         Assert.Equal(BlockerType.Stone, Entities.GetComponentData<BlockerData>(Cell(3, 2)).Type);
         Assert.True(Find("Board/Blocker_Stone").GetComponent<Stone>());
-        Assert.True(Entities.HasComponent<CollectibleData>(Cell(1, 4)));
+        Assert.True(Entities.HasComponent<CollectibleData>(Cell(1, 2)));
         Assert.All(new[] { 5, 6, 7 }, y => Assert.True(Entities.HasComponent<HoleSlotData>(Cell(1, y))));
         Assert.Equal(Entity.Null, Cell(4, 6));
         Assert.Equal(SlotType.Jelly, Level.Slots[4 + 6 * 7].GetComponent<Slot>().Type);
         Assert.Equal(SlotType.Ice, Level.Slots[4 + 5 * 7].GetComponent<Slot>().Type);
         Assert.Equal(Level.TilePositions[2 + 3 * 7], (Vector2)Level.TileGos[Cell(2, 3)].transform.position);
-        Assert.Equal("20", Find("MovesCanvas/MovesLeftBanner/AmountLabel").GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("20", Moves);
         Assert.Equal("2", Find("BottomBarCanvas/BuyPowerupsWidget/Swap/Amount").GetComponent<TextMeshProUGUI>().text);
         Assert.True(Find("BottomBarCanvas/BuyPowerupsWidget/Swap").GetComponent<Button>().interactable);
     }
@@ -67,30 +89,68 @@ public class Match3Tests : BoardTest
     }
 
     [Fact]
-    public void ACollectibleWithOnlyHolesBelowIsCollected()
+    public void ACollectibleStaysUntilTheTilesUnderItAreClearedThenFallsAndIsCollected()
     {
         StartLevel();
-        var collectible = Cell(1, 4);
-        Gravity();
+        var cake = Cell(1, 2);
+        Paint(ColorTileType.Color1, (4, 7), (5, 7), (6, 7));
+        Swipe((4, 7), (5, 7), (6, 7));
         Frames(3);
-        Assert.False(Entities.Exists(collectible));
-        Assert.False(Level.TileGos.ContainsKey(collectible));
+        Assert.Equal(cake, Cell(1, 2));
+
+        Paint(ColorTileType.Color2, (1, 3), (1, 4), (2, 3));
+        Swipe((1, 3), (1, 4), (2, 3));
+        Frames(1);
+        Assert.Equal(cake, Cell(1, 4));
+        Frames(3);
+        Assert.False(Entities.Exists(cake));
+        Assert.False(Level.TileGos.ContainsKey(cake));
         Assert.True(Entities.HasComponent<TileData>(Cell(1, 4)));
     }
 
     [Fact]
-    public void AMatchEventTakesOneMoveOffAndTheCountStopsAtZero()
+    public void ASwipeOverThreeTilesOfOneColourClearsThemTheBoardFallsRefillsAndTakesAMove()
     {
         StartLevel();
-        var moves = World.DefaultGameObjectInjectionWorld.GetExistingSystem<UpdateRemainingMovesUiSystem>();
-        Entities.CreateEntity(typeof(MatchHappenedEvent));
-        Entities.CreateEntity(typeof(MatchHappenedEvent));
-        Frames(1);
-        Assert.Equal("19", Find("MovesCanvas/MovesLeftBanner/AmountLabel").GetComponent<TextMeshProUGUI>().text);
-        moves.Initialize(0);
-        Entities.CreateEntity(typeof(MatchHappenedEvent));
-        Frames(1);
-        Assert.Equal(0, moves.GetLeftMoves());
+        var linked = new[] { Cell(2, 7), Cell(3, 7), Cell(4, 7) };
+        var above = Cell(2, 6);
+        var fell = Level.TileGos[above].AddComponent<FellCounter>();
+        var stood = Level.TileGos[Cell(0, 7)].AddComponent<FellCounter>();
+        Paint(ColorTileType.Color3, (2, 7), (3, 7), (4, 7));
+        Swipe((2, 7), (3, 7), (4, 7));
+        Assert.All(linked, e => Assert.False(Entities.Exists(e)));
+        Assert.Equal("19", Moves);
+        Frames(3);
+        Assert.Equal(above, Cell(2, 7));
+        Assert.Equal((1, 0), (fell.Fell, stood.Fell));
+        Assert.DoesNotContain(Entity.Null, Level.TileEntities);
+
+        Paint(ColorTileType.Color4, (0, 0), (0, 1), (0, 2), (0, 3));
+        Swipe((0, 0), (0, 1), (0, 2), (0, 3));
+        Frames(3);
+        Assert.Equal("18", Moves);
+        World.DefaultGameObjectInjectionWorld.GetExistingSystem<UpdateRemainingMovesUiSystem>().Initialize(0);
+        Paint(ColorTileType.Color4, (0, 0), (1, 0), (2, 0));
+        Swipe((0, 0), (1, 0), (2, 0));
+        Assert.Equal("0", Moves);
+    }
+
+    [Fact]
+    public void ShortLinksOtherColoursGapsBlockersAndAWaitingPowerupMakeNoMatch()
+    {
+        StartLevel(boosters: 1);
+        Paint(ColorTileType.Color1, (0, 0), (1, 0), (3, 0), (2, 1), (4, 1), (2, 2), (4, 2), (4, 3), (5, 3), (6, 3));
+        Paint(ColorTileType.Color2, (2, 0));
+        var board = Level.TileEntities.ToArray();
+        Swipe((0, 0), (1, 0));
+        Swipe((0, 0), (1, 0), (2, 0), (3, 0));
+        Swipe((0, 0), (2, 1), (4, 1));
+        Swipe((2, 2), (3, 2), (4, 2));
+        Click("BottomBarCanvas/BuyPowerupsWidget/Swap");
+        Swipe((4, 3), (5, 3), (6, 3));
+        Frames(3);
+        Assert.Equal(board, Level.TileEntities.ToArray());
+        Assert.Equal("20", Moves);
     }
 
     [Fact]

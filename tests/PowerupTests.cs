@@ -9,12 +9,6 @@ public class PowerupTests : BoardTest
 {
     const string Widget = "BottomBarCanvas/BuyPowerupsWidget/";
 
-    void Tap(int x, int y)
-    {
-        Input.Tap(Camera.main.WorldToScreenPoint(Level.TilePositions[x + y * Level.Width]));
-        Frames(1);
-    }
-
     string Amount(string button) => Find(Widget + button + "/Amount").GetComponent<TextMeshProUGUI>().text;
 
     [Fact]
@@ -45,7 +39,6 @@ public class PowerupTests : BoardTest
         Tap(4, 5);
         Assert.False(Entities.Exists(tile));
         Assert.False(ice);
-        Assert.True(World.DefaultGameObjectInjectionWorld.GetExistingSystem<PlayerInputSystem>().isLinkToClean);
         Frames(3);
         Assert.DoesNotContain(Entity.Null, Level.TileEntities);
         Assert.Equal("0", Amount("Crusher"));

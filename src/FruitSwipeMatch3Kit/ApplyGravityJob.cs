@@ -8,7 +8,8 @@ namespace FruitSwipeMatch3Kit
 
     /// <summary>
     /// Drops the tiles of each column onto the empty cells below them. Holes are passed over and
-    /// blockers stay where they are, so tiles above a blocker stop on it.
+    /// blockers stay where they are, so tiles above a blocker stop on it. Each tile that fell is
+    /// marked with TileFellData, through the command buffer.
     /// </summary>
     public struct ApplyGravityJob : IJob
     {
@@ -67,6 +68,7 @@ namespace FruitSwipeMatch3Kit
                     Translation translation = this.TranslationData[tile];
                     translation.Value.y -= fall * this.SpriteHeight;
                     this.TranslationData[tile] = translation;
+                    this.Ecb.AddComponent(tile, new TileFellData());
                 }
                 this.Tiles[cells[i]] = tile;
             }

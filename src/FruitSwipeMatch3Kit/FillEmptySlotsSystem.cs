@@ -1,7 +1,5 @@
 namespace FruitSwipeMatch3Kit
 {
-    using System.Collections.Generic;
-    using System.Linq;
     using Unity.Entities;
     using UnityEngine;
 
@@ -30,13 +28,14 @@ namespace FruitSwipeMatch3Kit
                 }
             }
 
-            foreach (GameObject go in level.TileGos.Values.ToList())
+            this.Entities.WithAll<TileFellData>().ForEach(entity =>
             {
-                foreach (IFallingTile tile in go.GetComponents<IFallingTile>())
+                this.EntityManager.RemoveComponent<TileFellData>(entity);
+                foreach (IFallingTile tile in level.TileGos[entity].GetComponents<IFallingTile>())
                 {
                     tile.OnTileFell();
                 }
-            }
+            });
         }
     }
 }

@@ -13,6 +13,13 @@ namespace FruitSwipeMatch3Kit
     {
     }
 
+    /// <summary>
+    /// Marks a tile that gravity moved down, until it has been told that it fell.
+    /// </summary>
+    public struct TileFellData : IComponentData
+    {
+    }
+
     public struct ResolveCrusherPowerupEvent : IComponentData
     {
     }

@@ -13,7 +13,6 @@ namespace FruitSwipeMatch3Kit
         public int Height;
         public int Moves;
         public List<LevelTileData> Tiles = new List<LevelTileData>();
-        public List<LevelGoalData> Goals = new List<LevelGoalData>();
         public bool IsCrusherAvailable;
         public bool IsBombAvailable;
         public bool IsSwapAvailable;

@@ -82,16 +82,8 @@ namespace FruitSwipeMatch3Kit
                 return -1;
             }
 
-            Vector2 rayOrigin = this.mainCamera.ScreenToWorldPoint(Input.mousePosition);
-            int numHits = Physics2D.RaycastNonAlloc(rayOrigin, Vector3.forward, this.raycastResults, Mathf.Infinity, this.tileLayer);
-            if (numHits == 0 || this.raycastResults[0].collider.GetComponent<Tile>() == null)
-            {
-                return -1;
-            }
-
-            GameObjectEntity colliderEntity = this.raycastResults[0].collider.GetComponent<GameObjectEntity>();
-            TilePosition pos = colliderEntity.EntityManager.GetComponentData<TilePosition>(colliderEntity.Entity);
-            return pos.X + pos.Y * this.levelCreationSystem.Width;
+            return TileUtils.GetTileIndexAt(Input.mousePosition, this.mainCamera, this.raycastResults, this.tileLayer,
+                                            this.levelCreationSystem.Width);
         }
     }
 }

@@ -55,6 +55,23 @@ namespace FruitSwipeMatch3Kit
             RemoveCell(index, tileEntities, tileGos);
         }
 
+        /// <summary>
+        /// The board index of the colour tile at the screen point, by a ray cast on the tile layer, or -1.
+        /// </summary>
+        public static int GetTileIndexAt(Vector3 screenPoint, Camera camera, RaycastHit2D[] raycastResults, int tileLayer, int width)
+        {
+            Vector2 rayOrigin = camera.ScreenToWorldPoint(screenPoint);
+            int numHits = Physics2D.RaycastNonAlloc(rayOrigin, Vector3.forward, raycastResults, Mathf.Infinity, tileLayer);
+            if (numHits == 0 || raycastResults[0].collider.GetComponent<Tile>() == null)
+            {
+                return -1;
+            }
+
+            GameObjectEntity colliderEntity = raycastResults[0].collider.GetComponent<GameObjectEntity>();
+            TilePosition pos = colliderEntity.EntityManager.GetComponentData<TilePosition>(colliderEntity.Entity);
+            return pos.X + pos.Y * width;
+        }
+
         private static void RemoveCell(int index, NativeArray<Entity> tileEntities, Dictionary<Entity, GameObject> tileGos)
         {
             Entity entity = tileEntities[index];

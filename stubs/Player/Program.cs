@@ -12,12 +12,12 @@ using UnityEngine.EventSystems;
 
 public static class Program
 {
-    const string Help = "commands: click PATH | tap PATH | tap X Y (board cell) | wait SECONDS | show [PATH] | native OBJECT METHOD [ARG] | pause | resume | quit";
+    const string Help = "commands: click PATH | tap PATH | tap X Y (board cell) | swipe X1 Y1 X2 Y2 ... (board cells) | wait SECONDS | show [PATH] | native OBJECT METHOD [ARG] | pause | resume | quit";
 
     public static int Main(string[] args)
     {
         int script = Array.IndexOf(args, "--script");
-        string settingsPath = args.Where((a, i) => !a.StartsWith("--") && i != script + 1).FirstOrDefault() ?? Path.Combine(AppContext.BaseDirectory, "player.json");
+        string settingsPath = args.Where((a, i) => !a.StartsWith("--") && (script < 0 || i != script + 1)).FirstOrDefault() ?? Path.Combine(AppContext.BaseDirectory, "player.json");
         if (args.Contains("--log")) Debug.Output = line => Console.WriteLine("[log] " + line);
         Player.Start(JObject.Parse(File.ReadAllText(settingsPath)));
         Console.WriteLine(Help);
@@ -63,10 +63,13 @@ public static class Program
                     Engine.Frame();
                     break;
                 case "tap":
-                    var level = Unity.Entities.World.DefaultGameObjectInjectionWorld.GetExistingSystem<LevelCreationSystem>();
-                    Vector3 world = c.Length == 3 ? (Vector3)level.TilePositions[int.Parse(c[1]) + int.Parse(c[2]) * level.Width] : Find(c[1]).transform.position;
-                    Input.Tap(Camera.main.WorldToScreenPoint(world));
+                    Input.Tap(c.Length == 3 ? Cells(c)[0] : Camera.main.WorldToScreenPoint(Find(c[1]).transform.position));
                     Engine.Frame();
+                    break;
+                case "swipe":
+                    var points = Cells(c);
+                    Input.Swipe(points);
+                    Engine.Frames(points.Length);
                     break;
                 case "show": Show(c.Length > 1 ? Find(c[1]) : null); break;
                 case "native": Find(c[1]).SendMessage(c[2].Split(' ')[0], c[2].Contains(' ') ? c[2].Substring(c[2].IndexOf(' ') + 1) : null); Engine.Frame(); break;
@@ -77,6 +80,14 @@ public static class Program
         }
         catch (Exception e) { Console.WriteLine("error: " + e.Message); }
         return true;
+    }
+
+    /// The screen points of the board cells "X Y X Y ..." that follow the command.
+    static Vector3[] Cells(string[] c)
+    {
+        var level = Unity.Entities.World.DefaultGameObjectInjectionWorld.GetExistingSystem<LevelCreationSystem>();
+        var n = string.Join(' ', c.Skip(1)).Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+        return Enumerable.Range(0, n.Length / 2).Select(i => Camera.main.WorldToScreenPoint(level.TilePositions[n[2 * i] + n[2 * i + 1] * level.Width])).ToArray();
     }
 
     static GameObject Find(string path) => GameObject.Find(path) ?? throw new ArgumentException("no active object " + path);

@@ -124,6 +124,8 @@ namespace Unity.Entities
             entities[e][typeof(T)] = data;
         }
 
+        public bool RemoveComponent<T>(Entity e) => entities.TryGetValue(e, out var c) && c.Remove(typeof(T));
+
         public void DestroyEntity(Entity e) => entities.Remove(e);
 
         public void DestroyEntity(EntityQuery q)
@@ -163,6 +165,7 @@ namespace Unity.Entities
     {
         readonly List<Action<EntityManager>> commands = new List<Action<EntityManager>>();
         public void DestroyEntity(Entity e) => commands.Add(m => m.DestroyEntity(e));
+        public void AddComponent<T>(Entity e, T data) where T : struct, IComponentData => commands.Add(m => m.AddComponentData(e, data));
 
         public void Playback(EntityManager manager)
         {

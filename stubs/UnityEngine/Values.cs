@@ -160,22 +160,32 @@ namespace UnityEngine
     }
 
     /// Mouse input: a tap holds the button down for one frame.
+    /// The touch, one queued point a frame: pressed on the first, held while it moves, lifted on the last.
     public static class Input
     {
-        static Vector3? pendingTap;
-        static bool down;
+        static readonly Queue<(Vector3 at, bool press, bool lift)> touches = new Queue<(Vector3, bool, bool)>();
+        static bool down, held, up;
         public static Vector3 mousePosition { get; private set; }
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
-        public static void Tap(Vector3 screenPoint) { pendingTap = screenPoint; }
+        public static bool GetMouseButton(int button) => button == 0 && held;
+        public static bool GetMouseButtonUp(int button) => button == 0 && up;
+
+        /// Pressed and lifted in one frame.
+        public static void Tap(Vector3 screenPoint) => Swipe(screenPoint);
+
+        public static void Swipe(params Vector3[] screenPoints)
+        {
+            for (int i = 0; i < screenPoints.Length; i++) touches.Enqueue((screenPoints[i], i == 0, i == screenPoints.Length - 1));
+        }
 
         internal static void BeginFrame()
         {
-            down = pendingTap.HasValue;
-            if (down) mousePosition = pendingTap.Value;
-            pendingTap = null;
+            if (touches.Count == 0) return;
+            var t = touches.Dequeue();
+            (mousePosition, down, up, held) = (t.at, t.press, t.lift, !t.lift);
         }
 
-        internal static void EndFrame() { down = false; }
+        internal static void EndFrame() { down = up = false; }
     }
 
     public struct LayerMask
