@@ -120,6 +120,11 @@ public class Match3Tests : BoardTest
         Swipe((2, 7), (3, 7), (4, 7));
         Assert.All(linked, e => Assert.False(Entities.Exists(e)));
         Assert.Equal("19", Moves);
+        var whileFalling = new[] { Cell(5, 0), Cell(6, 0), Cell(6, 1) };
+        Paint(ColorTileType.Color3, (5, 0), (6, 0), (6, 1));
+        Swipe((5, 0), (6, 0), (6, 1));
+        Assert.All(whileFalling, e => Assert.True(Entities.Exists(e)));
+        Assert.Equal("19", Moves);
         Frames(3);
         Assert.Equal(above, Cell(2, 7));
         Assert.Equal((1, 0), (fell.Fell, stood.Fell));

@@ -1,7 +1,6 @@
 namespace FruitSwipeMatch3Kit
 {
     using Unity.Entities;
-    using UnityEngine;
 
     /// <summary>
     /// After gravity, fills every empty cell with a new tile of a random colour, then tells the tiles

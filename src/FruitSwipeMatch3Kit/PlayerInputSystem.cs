@@ -54,12 +54,11 @@ namespace FruitSwipeMatch3Kit
 
         protected override void OnUpdate()
         {
-            bool falling = !this.gravityQuery.IsEmptyIgnoreFilter || !this.fillQuery.IsEmptyIgnoreFilter;
-            if (!falling)
+            if (this.inputLocked && this.gravityQuery.IsEmptyIgnoreFilter && this.fillQuery.IsEmptyIgnoreFilter)
             {
                 this.inputLocked = false;
             }
-            if (this.isLinkToClean || this.inputLocked || falling || this.powerupQueries.Any(q => !q.IsEmptyIgnoreFilter))
+            if (this.isLinkToClean || this.inputLocked || this.powerupQueries.Any(q => !q.IsEmptyIgnoreFilter))
             {
                 this.isLinkToClean = false;
                 this.link.Clear();

@@ -41,7 +41,8 @@ namespace FruitSwipeMatch3Kit
         protected abstract void ResolvePowerup();
 
         /// <summary>
-        /// Ends the event, hides the powerup canvas and lets the tiles fall into the cleared cells.
+        /// Ends the event, hides the powerup canvas and lets the tiles fall into the cleared cells;
+        /// input is locked until they have.
         /// </summary>
         protected void OnResolvedPowerup()
         {
@@ -52,7 +53,9 @@ namespace FruitSwipeMatch3Kit
                 powerupCanvas.gameObject.SetActive(false);
             }
 
-            if (!this.World.GetExistingSystem<PlayerInputSystem>().IsBoosterExploding())
+            PlayerInputSystem input = this.World.GetExistingSystem<PlayerInputSystem>();
+            input.LockInput();
+            if (!input.IsBoosterExploding())
             {
                 Entity gravity = this.EntityManager.CreateEntity(typeof(ApplyGravityData));
                 this.EntityManager.SetComponentData(gravity, new ApplyGravityData
