@@ -159,7 +159,6 @@ namespace UnityEngine
         }
     }
 
-    /// Mouse input: a tap holds the button down for one frame.
     /// The touch, one queued point a frame: pressed on the first, held while it moves, lifted on the last.
     public static class Input
     {
