@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Casual;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,9 @@ public class NativeTests : GameTest
 
         PopBridge.OpenRedPop(true);
         Frames(20);
+        var ad = Find("Canvas/UIRedSurprise(Clone)/content/bg/openBtn").GetComponent<AdVideoButton>();
+        ((UnityEngine.Events.UnityEvent)typeof(AdVideoButton).GetField("onAdClose", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ad))
+            .AddListener(() => ad.transform.parent.gameObject.SetActive(false));
         Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
         Wait(() => Find("Canvas/UIRedGetReward(Clone)"));
         Assert.Empty(Player.Native.Said);
@@ -58,6 +62,14 @@ public class NativeTests : GameTest
         Frames(5);
         Assert.True(Shows("视频加载失败！"));
         Assert.Null(Find("Canvas/UIRedGetReward(Clone)"));
+
+        var open = Find("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
+        open.SetActive(false);
+        Frames(1);
+        open.SetActive(true);
+        Engine.Seconds(1);
+        Click("Canvas/UIRedSurprise(Clone)/content/bg/openBtn");
+        Assert.Equal(2, native.Videos.Count);
     }
 
     [Theory]

@@ -45,6 +45,10 @@ public class RedTests : GameTest
         Assert.Null(Find(Reward + "/againBtn"));
         Assert.Equal("当前余额: " + Me.Balance / 100f + "元", Text(Reward + "/myTotalRedNum"));
         Assert.Equal(Me.Balance / 100f, RedData.GetInstance().GetRedNum());
+
+        Object.Destroy(Find(Reward));
+        Frames(1);
+        RedData.GetInstance().SetRedNum(1);
     }
 
     [Fact]

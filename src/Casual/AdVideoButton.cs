@@ -86,10 +86,10 @@ namespace Casual
             string video_closed = JsonConvert.SerializeObject(table1);
             Debug.Log("AdVideoButton OnVideoAdCallback Editor");
        
-            // Close is dispatched before reward. Both wait the same 0.1 s, so onAdClose is
-            // expected to run before onAdReward.
-            OnVideoAdCallback(video_closed);
+            // Reward is dispatched before close. Both wait the same 0.1 s, so onAdReward runs
+            // before onAdClose can hide this button and stop the reward.
             OnVideoAdCallback(video_succeeded);
+            OnVideoAdCallback(video_closed);
         }
 
         IEnumerator InvokeOnClickAction(string returnJsonString)
@@ -122,6 +122,13 @@ namespace Casual
         {
             yield return new WaitForSeconds(.5f);
 
+            blockInput = false;
+        }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+            // Deactivation stops BlockInputTemporarily, so the block is lifted here.
             blockInput = false;
         }
 

@@ -35,6 +35,10 @@ namespace Casual
         {
             RedSurprise.Unsubscribe(OnRedSurpriseClose);
             RedData.Unsubscribe(SetRedCoinNum);
+            if (null != mySequence)
+            {
+                mySequence.Kill();
+            }
         }
 
         public void OnClickRedCoin()

@@ -24,12 +24,16 @@ namespace Casual
         void Start()
         {
             // Subscribes so the total updates when the balance changes while the popup is open.
-            // Close unsubscribes, so the popup must be closed through Close rather than destroyed
-            // directly.
+            // OnDestroy unsubscribes, however the popup goes.
             RedData.Subscribe(SetTotalNum);
             SetCurNum();
             SetTotalNum();
             SetBtnActive();
+        }
+
+        private void OnDestroy()
+        {
+            RedData.Unsubscribe(SetTotalNum);
         }
 
         public void OnCloseBtn()

@@ -17,7 +17,7 @@ namespace Casual
             }
 
             // The first-login flag is cleared locally before the request is sent, so a failed
-            // request still loses it.
+            // request still loses it; an expired token puts it back for the retry.
             bool isFirst = RedData.GetInstance().GetFirstLogin();
             if (true == isFirst)
             {
@@ -84,6 +84,7 @@ namespace Casual
                 {
                     FreshToken.refreshToken(() =>
                     {
+                        RedData.GetInstance().SetFirstLogin(isFirst);
                         ReqClearUpRed();
                     });
                 }

@@ -53,13 +53,12 @@ namespace Casual
 
         private void CreateScrollItem(int num)
         {
-            // Content height covers every record at 160 per row, while at most 50 rows are
-            // created, so above 50 records the list scrolls into empty space.
-            content.GetComponent<RectTransform>().sizeDelta = new Vector2(993, 160 * num);
+            // At most 50 rows are created, and the content height covers them at 160 per row.
             if (num > 50)
             {
                 num = 50;
             }
+            content.GetComponent<RectTransform>().sizeDelta = new Vector2(993, 160 * num);
             for (int i = 0; i < num; i++)
             {
                 UIRobRecordInfo item = Instantiate(cellInfo, content.transform);

@@ -86,6 +86,15 @@ namespace UnityEngine
             foreach (var t in go.transform.children.ToList()) Wake(t.gameObject);
         }
 
+        /// Sends OnDisable to the awoken components of an object that is being deactivated, and of its active children.
+        internal static void Disable(GameObject go)
+        {
+            foreach (var c in go.comps.ToList())
+                if (awoken.Contains(c)) Call(c, "OnDisable");
+            foreach (var t in go.transform.children.ToList())
+                if (t.gameObject.activeSelf) Disable(t.gameObject);
+        }
+
         internal static void Destroy(GameObject go)
         {
             if (!pendingDestroy.Contains(go)) pendingDestroy.Add(go);

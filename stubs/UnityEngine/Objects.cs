@@ -10,6 +10,11 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
+    public class MissingReferenceException : SystemException
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class Object
     {
         public virtual string name { get; set; }
@@ -125,6 +130,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            if (!value && activeInHierarchy) Engine.Disable(this);
             active = value;
             if (value) Engine.Wake(this);
         }
@@ -140,9 +146,12 @@ namespace UnityEngine
             return c;
         }
 
-        public T GetComponent<T>() => comps.OfType<T>().FirstOrDefault();
+        public T GetComponent<T>() => Alive().comps.OfType<T>().FirstOrDefault();
 
-        public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
+        public Component GetComponent(Type type) => Alive().comps.FirstOrDefault(type.IsInstanceOfType);
+
+        /// A destroyed object refuses its components, as the engine does.
+        GameObject Alive() => destroyed ? throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.") : this;
 
         public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
 

@@ -42,6 +42,7 @@ namespace UnityEngine.EventSystems
     {
         protected virtual void Awake() { }
         protected virtual void Start() { }
+        protected virtual void OnDisable() { }
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 
