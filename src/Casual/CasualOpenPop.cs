@@ -120,7 +120,7 @@ namespace Casual
                 panel.transform.SetSiblingIndex(0);
                 // The mask starts fully transparent and fades to alpha 0.859375 over 0.2 seconds.
                 Sequence mSequence = DOTween.Sequence();
-                mSequence.Append(panel.GetComponent<Image>().DOFade(.859375f, 0.2f));
+                mSequence.Append(image.DOFade(.859375f, 0.2f));
             }
             return pop;
         }

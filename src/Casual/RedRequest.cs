@@ -68,7 +68,7 @@ namespace Casual
                         JObject dataJson = (JObject)obj["data"];
                         // The balance is converted to float, so large or many-decimal amounts can
                         // round.
-                        float new_balance = (float)((float)dataJson["balance"]);
+                        float new_balance = (float)dataJson["balance"];
 
                         RedData.GetInstance().SetRedNum(new_balance);
                         bool hasReward = (bool)dataJson["hasReward"];
@@ -122,7 +122,7 @@ namespace Casual
                 {
                     {
                         JObject dataJson = (JObject)obj["data"];
-                        float new_balance = (float)((float)dataJson["balance"]);
+                        float new_balance = (float)dataJson["balance"];
 
                         RedData.GetInstance().SetRedNum(new_balance);
                     }
@@ -178,7 +178,7 @@ namespace Casual
                         // any open surprise pop is closed, before the reward is shown.
                         RedData.GetInstance().ClearHaveRed();
                         JObject dataJson = (JObject)obj["data"];
-                        float new_balance = (float)((float)dataJson["balance"]);
+                        float new_balance = (float)dataJson["balance"];
                         RedData.GetInstance().SetRedNum(new_balance);
                         GameObject redSurpriseObj = GameObject.Find("Canvas/UIRedSurprise(Clone)");
                         if (redSurpriseObj)
@@ -188,7 +188,7 @@ namespace Casual
 
                         // The reward comes from rewards[0].num divided by 100, so 150 becomes 1.5.
                         // An empty rewards array throws here.
-                        float temp = (float)((float)((JObject)((JArray)dataJson["rewards"])[0])["num"]);
+                        float temp = (float)dataJson["rewards"][0]["num"];
                         temp = temp / 100;
                         GameObject reGetObj = GameObject.Find("Canvas/UIRedGetReward(Clone)");
                         // If the reward popup is already open, this was an "again" draw. Only its

@@ -139,7 +139,7 @@ namespace Casual
 
                     // The returned amount goes into the balance as sent, before the popup is
                     // shown, even when status is not 1.
-                    RedData.GetInstance().AddRedNum((float)(float)resultData["amount"]);
+                    RedData.GetInstance().AddRedNum((float)resultData["amount"]);
 
                     // The popup later writes robStatus, and the row subscribed through RobData
                     // uses that value.
@@ -377,7 +377,7 @@ namespace Casual
                         // Only the first robber in the list is named in the notice, even when
                         // there are more.
                         string robberName = (string)resultData["robbers"][0]["name"];
-                        float robberAmountTemp = (float)(float)resultData["robbers"][0]["amount"];
+                        float robberAmountTemp = (float)resultData["robbers"][0]["amount"];
                         // The amount is in cents, so 520 reads as 5.2元.
                         CasualOpenPop.OpenCommonNotice("您在红包抢夺中被" + robberName + "抢走了" + robberAmountTemp / 100 + "元", null, false);
                         RedRequest.ReqRedAsset();

@@ -162,8 +162,8 @@ namespace Casual
 
             isRecord = false;
 
-            startButton.GetComponent<Button>().interactable = false;
-            recordButton.GetComponent<Button>().interactable = true;
+            startButton.interactable = false;
+            recordButton.interactable = true;
             // isStart and isRecord switch off each other, so going back to a tab rebuilds its list
             // once, then keeps it until the other tab is chosen.
             if (!isStart)
@@ -195,7 +195,7 @@ namespace Casual
             //实例化机器人
             for (int i = 0; i < num; ++i)
             {
-                UIRobInfo robUI = Instantiate(robInfo, robView.transform, false) as UIRobInfo;
+                UIRobInfo robUI = Instantiate(robInfo, robView.transform, false);
                 robUI.name = "robInfo" + i.ToString();
                 robUI.transform.localPosition = new Vector3(495, -100 - (i * 185), 0);
                 robUI.transform.localScale = new Vector3(1, 1, 1);
@@ -215,8 +215,8 @@ namespace Casual
 
             isStart = false;
 
-            startButton.GetComponent<Button>().interactable = true;
-            recordButton.GetComponent<Button>().interactable = false;
+            startButton.interactable = true;
+            recordButton.interactable = false;
             if (!isRecord)
             {
                 RobRequest.ReqRobedRecord();
@@ -237,7 +237,7 @@ namespace Casual
             //实例化机器人
             for (int i = 0; i < num; ++i)
             {
-                UIRobedRecordInfo robUI = Instantiate(robedInfo, recordView.transform, false) as UIRobedRecordInfo;
+                UIRobedRecordInfo robUI = Instantiate(robedInfo, recordView.transform, false);
                 robUI.name = "robedInfo" + i.ToString();
                 // Record rows are spaced 180 units apart, but the content height uses 185 per row,
                 // leaving extra scroll space.

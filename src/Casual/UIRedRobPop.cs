@@ -57,7 +57,7 @@ namespace Casual
             sufferer = suffererId;
 
             string meId = LoginDataManager.GetInstance().getUserId();
-            name2.text = "用户" + meId.ToString();
+            name2.text = "用户" + meId;
             name1.text = "用户" + sufferer.ToString();
         }
 

@@ -58,7 +58,7 @@ namespace Casual
         public void setRedNum(float num)
         {
             // Takes cents and shows a loss, so 300 becomes -3元.
-            redNum.text = "-" + ((float)num / 100).ToString() + "元";
+            redNum.text = "-" + (num / 100).ToString() + "元";
         }
 
         public void OnClickRob()

@@ -13,7 +13,7 @@ namespace FruitSwipeMatch3Kit
         /// </summary>
         public void setShow(PowerupButton button)
         {
-            powerPanel.GetComponent<Button>().interactable = true;
+            powerPanel.interactable = true;
             gameObject.SetActive(true);
             powerupButton = button;
         }
@@ -25,11 +25,11 @@ namespace FruitSwipeMatch3Kit
         public void setHide()
         {
             gameObject.SetActive(false);
-            PowerupType type = powerupButton.GetComponent<PowerupButton>().getPowerupType();
+            PowerupType type = powerupButton.getPowerupType();
             // The key index is (int)type, matching the "num_boosters_N" keys that
             // BuyPowerupsWidget reads.
-            var num = PlayerPrefs.GetInt(string.Format($"num_boosters_{(int)type}"));
-            powerupButton.GetComponent<PowerupButton>().UpdateAmount(num+1);
+            var num = PlayerPrefs.GetInt($"num_boosters_{(int)type}");
+            powerupButton.UpdateAmount(num+1);
             var defaultGameObjectInjectionWorld = Unity.Entities.World.DefaultGameObjectInjectionWorld;
                 
             // Types not listed here still get the refund, but no cancel call.
