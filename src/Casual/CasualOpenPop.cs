@@ -107,9 +107,9 @@ namespace Casual
                 // The mask Image blocks clicks on the UI beneath while the pop is open.
                 GameObject panel = new GameObject("Panel");
                 Image image = panel.AddComponent<Image>();
-                Color c10 = Color.black;
-                c10.a = 0;
-                image.color = c10;
+                Color maskColor = Color.black;
+                maskColor.a = 0;
+                image.color = maskColor;
                 RectTransform rectTransform = panel.GetComponent<RectTransform>();
                 rectTransform.anchorMin = new Vector2(0, 0);
                 rectTransform.anchorMax = new Vector2(1, 1);

@@ -37,8 +37,8 @@ namespace Casual
             AdVideoButton adButton = obj.GetComponent<AdVideoButton>();
             if (adButton)
             {
-                int Randrom = new System.Random().Next(1, 1000);
-                if (Randrom <= 500)
+                int randomNum = new System.Random().Next(1, 1000);
+                if (randomNum <= 500)
                 {
                     adButton.isSkipAdToReward = true;
                 }

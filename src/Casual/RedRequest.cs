@@ -31,17 +31,17 @@ namespace Casual
             dataHashtable["type"] = "clear";
             dataHashtable["isFirst"] = isFirst;
 
-            Hashtable Hashtable = new Hashtable();
+            Hashtable bodys = new Hashtable();
             // These int.Parse calls throw if the app id or user id is not numeric.
-            Hashtable["appId"] = int.Parse(NativeDataManager.GetInstance().getAppid());
-            Hashtable["userId"] = int.Parse(LoginDataManager.GetInstance().getUserId());
-            Hashtable["gameId"] = 0;
-            Hashtable["timestamp"] = time;
-            Hashtable["event"] = dataHashtable;
+            bodys["appId"] = int.Parse(NativeDataManager.GetInstance().getAppid());
+            bodys["userId"] = int.Parse(LoginDataManager.GetInstance().getUserId());
+            bodys["gameId"] = 0;
+            bodys["timestamp"] = time;
+            bodys["event"] = dataHashtable;
 
            
             int time_out = 10;
-            Request.GetObj().send(url, "POST", Hashtable, time_out, (UWebRequest.UWebResponse<string> response) =>
+            Request.GetObj().send(url, "POST", bodys, time_out, (UWebRequest.UWebResponse<string> response) =>
             {
                 if (response.isError)
                 {
@@ -188,8 +188,8 @@ namespace Casual
 
                         // The reward comes from rewards[0].num divided by 100, so 150 becomes 1.5.
                         // An empty rewards array throws here.
-                        float temp = (float)dataJson["rewards"][0]["num"];
-                        temp = temp / 100;
+                        float rewardNum = (float)dataJson["rewards"][0]["num"];
+                        rewardNum = rewardNum / 100;
                         GameObject reGetObj = GameObject.Find("Canvas/UIRedGetReward(Clone)");
                         // If the reward popup is already open, this was an "again" draw. Only its
                         // buttons are switched to the final state; its amount is not refreshed.
@@ -201,7 +201,7 @@ namespace Casual
                             return;
                         }
                         bool isAgain = (bool)dataJson["again"];
-                        PopBridge.OpenRedGetReward(temp, isAgain);
+                        PopBridge.OpenRedGetReward(rewardNum, isAgain);
                     }
                 }
                 else if ((string)obj["errCode"] == "80003")

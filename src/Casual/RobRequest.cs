@@ -9,7 +9,7 @@ namespace Casual
     public class RobRequest
     {
         // 抢夺主页
-        public static void ReqRobList(bool isOpenUIRbobMain, bool isUpdate)
+        public static void ReqRobList(bool isOpenUIRobMain, bool isUpdate)
         {
             // 请求参数列表
             Dictionary<string, string> paramsDic = new Dictionary<string, string>();
@@ -67,7 +67,7 @@ namespace Casual
                         robData.sufferersArray.Add(suffererData);
                     }
 
-                    if (isOpenUIRbobMain)
+                    if (isOpenUIRobMain)
                     {
                         CasualOpenPop.OpenRedRob();
                     }
@@ -86,7 +86,7 @@ namespace Casual
                 {
                     FreshToken.refreshToken(() =>
                     {
-                        ReqRobList(isOpenUIRbobMain, isUpdate);
+                        ReqRobList(isOpenUIRobMain, isUpdate);
                     });
                 }
                 else
@@ -377,9 +377,9 @@ namespace Casual
                         // Only the first robber in the list is named in the notice, even when
                         // there are more.
                         string robberName = (string)resultData["robbers"][0]["name"];
-                        float robberAmountTemp = (float)resultData["robbers"][0]["amount"];
+                        float robberAmount = (float)resultData["robbers"][0]["amount"];
                         // The amount is in cents, so 520 reads as 5.2元.
-                        CasualOpenPop.OpenCommonNotice("您在红包抢夺中被" + robberName + "抢走了" + robberAmountTemp / 100 + "元", null, false);
+                        CasualOpenPop.OpenCommonNotice("您在红包抢夺中被" + robberName + "抢走了" + robberAmount / 100 + "元", null, false);
                         RedRequest.ReqRedAsset();
                     }
                 }

@@ -36,7 +36,7 @@ namespace Casual
 
             // The smaller ratio keeps the whole layout on screen. A 1080x1920 reference gives 1.5
             // on both axes, while 1080x1280 gives 1.5 and 1, so 1 is used.
-            var scaler1 = scaleWidth > scaleHeight ? scaleHeight : scaleWidth;
+            var minScale = scaleWidth > scaleHeight ? scaleHeight : scaleWidth;
 
             if (isAllScale)
             {
@@ -44,7 +44,7 @@ namespace Casual
             }
             else
             {
-                transform.localScale = new Vector3(1 * scaler1, 1 * scaler1, 1);
+                transform.localScale = new Vector3(1 * minScale, 1 * minScale, 1);
             }
         }
     }

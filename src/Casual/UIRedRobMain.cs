@@ -102,11 +102,11 @@ namespace Casual
                 robTimes.text = "今日剩余抢夺次数：" + rob.robTimes;
             }
 
-            long tempS = Utils.GetTimeStamp(true);
+            long curTimestamp = Utils.GetTimeStamp(true);
 
             // While the refresh time is still ahead, the add button is hidden and the countdown is
             // shown.
-            if (tempS <= rob.refreshTime)
+            if (curTimestamp <= rob.refreshTime)
             {
                 addButton.SetActive(false);
                 imgTime.SetActive(true);
@@ -128,13 +128,13 @@ namespace Casual
             if (curTime - lastTime >= 1)
             {
                 UpdateRobTimes();
-                long tempS = Utils.GetTimeStamp(true);
+                long curTimestamp = Utils.GetTimeStamp(true);
 
-                if (rob.refreshTime > tempS)
+                if (rob.refreshTime > curTimestamp)
                 {
                     // The remaining time is refreshTime minus the current stamp; the stamp is cast
                     // to int, which limits it to the int range.
-                    adTime.text = Utils.sec_to_hms(rob.refreshTime - (int)tempS);
+                    adTime.text = Utils.sec_to_hms(rob.refreshTime - (int)curTimestamp);
                     addButton.SetActive(false);
                     imgTime.SetActive(true);
                 }
@@ -247,8 +247,8 @@ namespace Casual
 
                 // Each record's time is taken as a uint Unix time and shown as local date and time
                 // text.
-                string covertTime = Utils.ConverIntDataTime((uint)rob.robedRecord[i].time).ToString("yyyy-MM-dd HH:mm:ss");
-                robUI.setTime(covertTime);
+                string time = Utils.ConverIntDataTime((uint)rob.robedRecord[i].time).ToString("yyyy-MM-dd HH:mm:ss");
+                robUI.setTime(time);
 
                 robUI.setRedNum(rob.robedRecord[i].amount);
                 robUI.setSuffererId(rob.robedRecord[i].userId);

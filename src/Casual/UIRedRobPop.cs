@@ -25,7 +25,7 @@ namespace Casual
 
         private Animation anim;
         public bool isSuccess;
-        public int amout;
+        public int amount;
         public int sufferer;
 
         public Vector3 posFail;
@@ -53,7 +53,7 @@ namespace Casual
         public void OnInit(int suffererId, bool Success, int num)
         {
             isSuccess = Success;
-            amout = num;
+            amount = num;
             sufferer = suffererId;
 
             string meId = LoginDataManager.GetInstance().getUserId();
@@ -97,7 +97,7 @@ namespace Casual
             yield return new WaitForSeconds(1f);
 
             Close();
-            CasualOpenPop.OpenRobResult(isSuccess, amout);
+            CasualOpenPop.OpenRobResult(isSuccess, amount);
         }
     }
 }

@@ -58,8 +58,8 @@ namespace Casual
         public void setRedNum(float num)
         {
             // Expects cents, so 250 becomes 2.5元.
-            float resalnum = num / 100;
-            redNum.text = "+" + resalnum.ToString() + "元";
+            float realNum = num / 100;
+            redNum.text = "+" + realNum.ToString() + "元";
         }
 
         /// <summary>

@@ -31,10 +31,10 @@ namespace FruitSwipeMatch3Kit
             {
                 float differenceY = height - width * rate;
                 float centerY = differenceY / 2.0f;
-                Vector2 BackOriginalPos = Background.GetComponent<RectTransform>().sizeDelta;
+                Vector2 BackOriginalSize = Background.GetComponent<RectTransform>().sizeDelta;
                 // The background grows by centerY. The widgets below move up by centerY / 3 + 15,
                 // which is 84.6 in that example.
-                Background.GetComponent<RectTransform>().sizeDelta = new Vector2(BackOriginalPos.x, BackOriginalPos.y + centerY);
+                Background.GetComponent<RectTransform>().sizeDelta = new Vector2(BackOriginalSize.x, BackOriginalSize.y + centerY);
                 Background.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
 
                 var BuyPowerupsPos = BuyPowerupsWidget.GetComponent<RectTransform>().localPosition;

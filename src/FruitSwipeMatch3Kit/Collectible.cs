@@ -16,7 +16,7 @@ namespace FruitSwipeMatch3Kit
             var entityMgr = entity.EntityManager;
 
             var fallCandidate = entity.Entity;
-            var ecb = entityMgr.CreateArchetype(
+            var gravityArchetype = entityMgr.CreateArchetype(
                 typeof(ApplyGravityData)
                 );
             var pos = entityMgr.GetComponentData<TilePosition>(fallCandidate);
@@ -40,7 +40,7 @@ namespace FruitSwipeMatch3Kit
                 if (!input.IsBoosterExploding())
                 {
                     // Apply gravity for current column
-                    Entity gravity = entityMgr.CreateEntity(ecb);
+                    Entity gravity = entityMgr.CreateEntity(gravityArchetype);
                     entityMgr.SetComponentData(gravity, new ApplyGravityData
                     {
                         MatchSize = 0,

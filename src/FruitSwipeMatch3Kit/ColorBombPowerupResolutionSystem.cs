@@ -44,7 +44,7 @@ namespace FruitSwipeMatch3Kit
                 if (hitGo.GetComponent<Tile>() != null)
                 {
                     Entity e = hit.collider.GetComponent<GameObjectEntity>().Entity;
-                    ParticlePools ParticlePools = Object.FindObjectOfType<ParticlePools>();
+                    ParticlePools particlePools = Object.FindObjectOfType<ParticlePools>();
 
                     int levelWidth = this.levelCreationSystem.Width;
                     int levelHeight = this.levelCreationSystem.Height;
@@ -74,7 +74,7 @@ namespace FruitSwipeMatch3Kit
 
                     TileUtils.DestroyTiles(destroyTileIndicesList, this.levelCreationSystem.TileEntities,
                                            this.levelCreationSystem.TileGos, this.levelCreationSystem.Slots,
-                                           ParticlePools, levelWidth, levelHeight);
+                                           particlePools, levelWidth, levelHeight);
 
                     this.OnResolvedPowerup();
 

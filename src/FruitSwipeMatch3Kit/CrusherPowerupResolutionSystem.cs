@@ -39,13 +39,13 @@ namespace FruitSwipeMatch3Kit
                 {
                     GameObjectEntity colliderEntity = hit.collider.GetComponent<GameObjectEntity>();
                     Entity e = colliderEntity.Entity;
-                    TilePosition id = colliderEntity.EntityManager.GetComponentData<TilePosition>(e);
-                    ParticlePools ParticlePools = Object.FindObjectOfType<ParticlePools>();
+                    TilePosition tilePos = colliderEntity.EntityManager.GetComponentData<TilePosition>(e);
+                    ParticlePools particlePools = Object.FindObjectOfType<ParticlePools>();
                     // The index is row-major, x + y * width. With width 8, the tile at (3, 2) gets
                     // index 19.
-                    TileUtils.DestroyTile(id.X + id.Y * this.levelCreationSystem.Width,
+                    TileUtils.DestroyTile(tilePos.X + tilePos.Y * this.levelCreationSystem.Width,
                                           this.levelCreationSystem.TileEntities, this.levelCreationSystem.TileGos,
-                                          this.levelCreationSystem.Slots, ParticlePools, true);
+                                          this.levelCreationSystem.Slots, particlePools, true);
                     this.OnResolvedPowerup();
 
                     this.World.GetExistingSystem<PlayerInputSystem>().isLinkToClean = true;
@@ -67,11 +67,11 @@ namespace FruitSwipeMatch3Kit
 
                     if (slot != null)
                     {
-                        ParticlePools ParticlePools = Object.FindObjectOfType<ParticlePools>();
+                        ParticlePools particlePools = Object.FindObjectOfType<ParticlePools>();
                         // Unlike the tile branch, destroying a slot leaves isLinkToClean
                         // unchanged.
                         TileUtils.DestroySlot(slot.gameObject, this.levelCreationSystem.Slots,
-                                              this.levelCreationSystem.TilePositions, ParticlePools);
+                                              this.levelCreationSystem.TilePositions, particlePools);
                         this.OnResolvedPowerup();
                         return;
                     }
@@ -92,12 +92,12 @@ namespace FruitSwipeMatch3Kit
                         {
                             GameObjectEntity colliderEntity = hit.collider.GetComponent<GameObjectEntity>();
                             Entity e = colliderEntity.Entity;
-                            TilePosition id = colliderEntity.EntityManager.GetComponentData<TilePosition>(e);
-                            ParticlePools ParticlePools = Object.FindObjectOfType<ParticlePools>();
+                            TilePosition tilePos = colliderEntity.EntityManager.GetComponentData<TilePosition>(e);
+                            ParticlePools particlePools = Object.FindObjectOfType<ParticlePools>();
                             // The blocker's index uses the same row-major layout as tiles. Like
                             // the slot branch, this does not set isLinkToClean.
-                            TileUtils.DestroyBlocker(id.X + id.Y * this.levelCreationSystem.Width, this.levelCreationSystem.TileEntities, this.levelCreationSystem.TileGos,
-                                                     ParticlePools);
+                            TileUtils.DestroyBlocker(tilePos.X + tilePos.Y * this.levelCreationSystem.Width, this.levelCreationSystem.TileEntities, this.levelCreationSystem.TileGos,
+                                                     particlePools);
                             this.OnResolvedPowerup();
                         }
                     }

@@ -32,8 +32,8 @@ namespace FruitSwipeMatch3Kit
                 float differenceY = height - width * rate;
                 float centerY = differenceY / 2.0f;
 
-                Vector2 BackOriginalPos = Background.GetComponent<RectTransform>().sizeDelta;
-                Background.GetComponent<RectTransform>().sizeDelta = new Vector2(BackOriginalPos.x, BackOriginalPos.y + centerY);
+                Vector2 BackOriginalSize = Background.GetComponent<RectTransform>().sizeDelta;
+                Background.GetComponent<RectTransform>().sizeDelta = new Vector2(BackOriginalSize.x, BackOriginalSize.y + centerY);
                 Background.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
 
 
