@@ -102,9 +102,7 @@ namespace Casual
             {
                 curNum = 999.99f;
             }
-            string tempNum = "";
-            tempNum = curNum + "元";
-            redCoinNum.GetComponent<Text>().text = tempNum;
+            redCoinNum.GetComponent<Text>().text = curNum + "元";
         }
 
         private void OnRedSurpriseClose()

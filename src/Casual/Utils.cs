@@ -12,12 +12,10 @@ namespace Casual {
     /// <returns></returns>
     public static DateTime ConverIntDataTime(uint d)
     {
-        DateTime time = DateTime.MinValue;
         // The UTC time d seconds past the epoch is converted to the device zone, with the offset
         // at that time. For example, d = 3600 gives one hour past the epoch, in local time.
         DateTime startTime = new DateTime(1970, 1, 1, 0, 0, 0);
-        time = TimeZone.CurrentTimeZone.ToLocalTime(startTime.AddSeconds(d));
-        return time;
+        return TimeZone.CurrentTimeZone.ToLocalTime(startTime.AddSeconds(d));
     }
     #endregion
 
