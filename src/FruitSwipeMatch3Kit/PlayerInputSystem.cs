@@ -16,7 +16,6 @@ namespace FruitSwipeMatch3Kit
     {
         public bool isLinkToClean;
         private bool inputLocked;
-        private bool boosterExploding;
 
         private readonly List<int> link = new List<int>();
         private Camera mainCamera;
@@ -47,9 +46,13 @@ namespace FruitSwipeMatch3Kit
             inputLocked = true;
         }
 
+        /// <summary>
+        /// No booster explodes in this layer: GravitySystem marks a tile with AddBoosterData, but
+        /// nothing here sets it off.
+        /// </summary>
         public bool IsBoosterExploding()
         {
-            return boosterExploding;
+            return false;
         }
 
         protected override void OnUpdate()
